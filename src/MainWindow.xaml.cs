@@ -165,7 +165,7 @@ namespace SELLAVIO
         private void getconfig()
         {
             WebClient webClient = new WebClient();
-            byte[] sa = webClient.DownloadData("http://192.168.0.122:39080/extStatic/friendLink/sellavio.txt"); 
+            byte[] sa = webClient.DownloadData(DataManager.GetSettingString("ConfigAdress"));
             string sa11 = System.Text.Encoding.UTF8.GetString(sa);
             string[] va = sa11.Split(",".ToCharArray());
             for (int i = 0; i < va.Length; i++)
@@ -175,6 +175,12 @@ namespace SELLAVIO
                 string tokenyy = vaa.Substring(vaa.IndexOf("=") + 1);
                 dic.Add(tokeny, tokenyy);
             }
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            getconfig();
+            checkappversion();
         }
 
         private void button1_Click(object sender, RoutedEventArgs e)
