@@ -43,6 +43,13 @@ namespace SELLAVIO
 
         private void Clinet_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                MessageBox.Show("下载失败：" + e.Error.Message, "提示");
+                r.Visibility = Visibility.Hidden;
+                this.Close();
+                return;
+            }
             label.Content = "下载完成";
             button6.Visibility = Visibility.Visible;
         }
