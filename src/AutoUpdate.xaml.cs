@@ -35,10 +35,16 @@ namespace SELLAVIO
 
         private void Button_Click(object sender, RoutedEventArgs e)
         {
+            if (t2 != null && t2.IsAlive)
+            {
+                return;
+            }
+            duandianl = 0;
             lab_pro.Content = "                开始下载程序包";
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(_downloadPath);
             WebResponse webResponse = httpWebRequest.GetResponse();
             p1.Maximum = webResponse.ContentLength;
+            webResponse.Close();
             t2 = new Thread(StartUpload);
             t2.IsBackground = true;
             t2.Start();
@@ -127,7 +133,7 @@ namespace SELLAVIO
             catch
             {
                 System.Windows.MessageBox.Show("文件解压缩失败，请检查更新是否合法！", "信息提示");
-                this.Close();
+                this.Dispatcher.Invoke(new Action(() => this.Close()));
             }
         }
 
