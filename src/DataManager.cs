@@ -37,9 +37,11 @@ namespace SELLAVIO
             HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(url);
 
             httpWebRequest.Method = "GET";
-            HttpWebResponse respone = (HttpWebResponse)httpWebRequest.GetResponse();
-            StreamReader streamReader = new StreamReader(respone.GetResponseStream(), encoding);
-            return streamReader.ReadToEnd();
+            using (HttpWebResponse respone = (HttpWebResponse)httpWebRequest.GetResponse())
+            using (StreamReader streamReader = new StreamReader(respone.GetResponseStream(), encoding))
+            {
+                return streamReader.ReadToEnd();
+            }
         }
 
 
