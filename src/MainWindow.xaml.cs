@@ -46,13 +46,13 @@ namespace SELLAVIO
                 if (DateTime.Now < dateTime)
                 {
                     DataManager.userName = userName;
-                    Window1 mainWindow = new Window1();
+                    Window1 w1 = new Window1();
                     //将窗体打开的方式设置为手动
-                    mainWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
-                    mainWindow.Left = Left;     //设置相对于主窗口左侧的距离
-                    mainWindow.Top = Top;   //设置相对已主窗口上侧的距离
+                    w1.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
+                    w1.Left = Left;     //设置相对于主窗口左侧的距离
+                    w1.Top = Top;   //设置相对已主窗口上侧的距离
                                             //以无模式窗口打开第二个窗体
-                    mainWindow.Show();
+                    w1.Show();
                     this.Close();
                 }
                 
@@ -63,11 +63,11 @@ namespace SELLAVIO
         {
             string appVerison = DataManager.GetSettingString("Verison");
             //进入系统打开程序检查升级
-            string url1 = "http://rsync.appvendor.example//down//version.txt"; //新路径
-            string aaresult = DataManager.SendRequest(Encoding.UTF8, url1);
-            if (!string.IsNullOrEmpty(aaresult))
+            string url = "http://rsync.appvendor.example//down//version.txt"; //新路径
+            string result = DataManager.SendRequest(Encoding.UTF8, url);
+            if (!string.IsNullOrEmpty(result))
             {
-                JObject token = (JObject)JsonConvert.DeserializeObject(aaresult);
+                JObject token = (JObject)JsonConvert.DeserializeObject(result);
                 if (token != null)
                 {
                     string verison = token["version"].ToString();
@@ -80,9 +80,9 @@ namespace SELLAVIO
                             string downPath = token["downLoadPath"].ToString();
                             string content = token["content"].ToString();
                             string fileName = token["fileName"].ToString();
-                            AutoUpdate mainWindow = new AutoUpdate(downPath, content, fileName, verison);
-                            mainWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
-                            mainWindow.ShowDialog();
+                            AutoUpdate autoUpdate = new AutoUpdate(downPath, content, fileName, verison);
+                            autoUpdate.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+                            autoUpdate.ShowDialog();
                         }
                     }
                 }
@@ -94,39 +94,39 @@ namespace SELLAVIO
         {
             if (dic.ContainsKey("WinAppVersion"))
             {
-                newsWinAppVersion = (string)dic["WinAppVersion"];
+                newsWinAppVersion = dic["WinAppVersion"];
             }
 
             if (dic.ContainsKey("WinAppUpdataAdress"))
             {
-                newsWinAppUpdataAdress = (string)dic["WinAppUpdataAdress"];
+                newsWinAppUpdataAdress = dic["WinAppUpdataAdress"];
             }
 
             if (dic.ContainsKey("CardName"))
             {
-                newsCardName = (string)dic["CardName"];
+                newsCardName = dic["CardName"];
             }
 
             if (dic.ContainsKey("ConfigAdress"))
             {
-                newsConfigAdress = (string)dic["ConfigAdress"];
+                newsConfigAdress = dic["ConfigAdress"];
             }
 
             if (dic.ContainsKey("Verison"))
             {
-                newsVerison = (string)dic["Verison"];
+                newsVerison = dic["Verison"];
             }
 
             if (dic.ContainsKey("SystempackageVersion"))
             {
-                newsSystempackageVersion = (string)dic["SystempackageVersion"];
+                newsSystempackageVersion = dic["SystempackageVersion"];
             }
             if (dic.ContainsKey("SystempackageAdress"))
             {
-                newsSystempackageAdress = (string)dic["SystempackageAdress"];
+                newsSystempackageAdress = dic["SystempackageAdress"];
             }
 
-            string CurrentVersion = (Assembly.GetExecutingAssembly().GetName().Version).ToString();
+            string CurrentVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString();
 
             if (!newsWinAppVersion.Equals(CurrentVersion))
             {
@@ -165,15 +165,15 @@ namespace SELLAVIO
         private void getconfig()
         {
             WebClient webClient = new WebClient();
-            byte[] sa = webClient.DownloadData(DataManager.GetSettingString("ConfigAdress"));
-            string sa11 = System.Text.Encoding.UTF8.GetString(sa);
-            string[] va = sa11.Split(",".ToCharArray());
-            for (int i = 0; i < va.Length; i++)
+            byte[] data = webClient.DownloadData(DataManager.GetSettingString("ConfigAdress"));
+            string text = System.Text.Encoding.UTF8.GetString(data);
+            string[] items = text.Split(",".ToCharArray());
+            for (int i = 0; i < items.Length; i++)
             {
-                string vaa = va[i].Replace("\r\n", "");
-                string tokeny = vaa.Substring(0, vaa.IndexOf("="));
-                string tokenyy = vaa.Substring(vaa.IndexOf("=") + 1);
-                dic.Add(tokeny, tokenyy);
+                string item = items[i].Replace("\r\n", "");
+                string settingName = item.Substring(0, item.IndexOf("="));
+                string settingValue = item.Substring(item.IndexOf("=") + 1);
+                dic.Add(settingName, settingValue);
             }
         }
 
@@ -200,13 +200,13 @@ namespace SELLAVIO
         private void button4_Click(object sender, RoutedEventArgs e)
         {
             r1.Visibility = Visibility.Visible;
-            login updata = new login(r1, this);
+            login keyLogin = new login(r1, this);
 
-            updata.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
+            keyLogin.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner;
 
-            updata.Owner = this;
+            keyLogin.Owner = this;
 
-            updata.Show();
+            keyLogin.Show();
         }
 
         private void button4_Copy_Click(object sender, RoutedEventArgs e)
@@ -259,15 +259,15 @@ namespace SELLAVIO
                 MessageBox.Show("用户名或密码不正确！", "提示");
                 return;
             }
-            Window1 mainWindow = new Window1();
+            Window1 w1 = new Window1();
             //将窗体打开的方式设置为手动
-            mainWindow.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
+            w1.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
 
-            mainWindow.Left = Left;     //设置相对于主窗口左侧的距离
-            mainWindow.Top = Top;   //设置相对已主窗口上侧的距离
+            w1.Left = Left;     //设置相对于主窗口左侧的距离
+            w1.Top = Top;   //设置相对已主窗口上侧的距离
 
             //以无模式窗口打开第二个窗体
-            mainWindow.Show();
+            w1.Show();
             this.Close();
         }
 
