@@ -45,7 +45,7 @@ namespace SELLAVIO
             WebResponse webResponse = httpWebRequest.GetResponse();
             p1.Maximum = webResponse.ContentLength;
             webResponse.Close();
-            t2 = new Thread(StartUpload);
+            t2 = new Thread(StartDownload);
             t2.IsBackground = true;
             t2.Start();
         }
@@ -53,10 +53,8 @@ namespace SELLAVIO
         /// <summary>
         /// 下载模块
         /// </summary>
-        private void StartUpload()
+        private void StartDownload()
         {
-            DateTime dateTime1 = DateTime.Now;
-
             FileStream fileStream = new FileStream(_fileName, FileMode.Create, FileAccess.Write);
             HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(_downloadPath);
             WebResponse webResponse = httpWebRequest.GetResponse();
@@ -78,7 +76,7 @@ namespace SELLAVIO
 
                 this.Dispatcher.Invoke(new Action(() =>
                 {
-                    lab_percent.Content = Math.Round(duandianl * 1.0 / (int)webResponse.ContentLength * 1.0 * 100.0) + "%";
+                    lab_percent.Content = Math.Round(duandianl * 1.0 / webResponse.ContentLength * 100.0) + "%";
                     p1.Value = duandianl;
 
                 }));
@@ -145,16 +143,15 @@ namespace SELLAVIO
             info.FileName = path;
             info.Arguments = "";
             info.WindowStyle = ProcessWindowStyle.Hidden;
-            Process pro = Process.Start(info);
+            Process.Start(info);
 
         }
 
         public void KillProcess()
         {
 
-            Process cur = Process.GetCurrentProcess();
-            Process[] precessList = Process.GetProcessesByName("SELLAVIO");
-            foreach (var process in precessList)
+            Process[] processList = Process.GetProcessesByName("SELLAVIO");
+            foreach (var process in processList)
             {
                 if (process.ProcessName == "SELLAVIO")
                 {
@@ -198,7 +195,6 @@ namespace SELLAVIO
                 }
 
                 //删除临时文件夹
-                string dir = Directory.GetCurrentDirectory() + "\\" + Path.GetFileNameWithoutExtension(filePath);
                 scriptString += "rd /s /q  \"" + directoryInfo.FullName + "\"\r\n";
                 scriptString += "call   \"SELLAVIO.exe\" \r\n\r\n";
                 //删除自己
@@ -211,9 +207,8 @@ namespace SELLAVIO
                 _batPath = BatPath;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string msg = ex.Message;
                 result = false;
             }
             return result;
