@@ -13,7 +13,7 @@ namespace SELLAVIO
     public partial class Updata : Window
     {
         string dir;
-        string zipfile;
+        string exeFile;
         Rectangle r;
         System.Configuration.Configuration cfa;
         public Updata(Rectangle r1)
@@ -31,17 +31,17 @@ namespace SELLAVIO
         {
             dir = System.IO.Directory.GetCurrentDirectory();
             Debug.WriteLine("下载地址" + dir);
-            zipfile = System.IO.Path.Combine(dir, "sellavio.exe");
+            exeFile = System.IO.Path.Combine(dir, "sellavio.exe");
             Debug.WriteLine("下载文件" + dir);
             label.Content = "正在下载中.......";
             WebClient client = new WebClient();
             client.DownloadProgressChanged += Client_DownloadProgressChanged;
-            client.DownloadFileCompleted += Clinet_DownloadFileCompleted;
-            client.DownloadFileTaskAsync(cfa.AppSettings.Settings["WinAppUpdataAdress"].Value.ToString(), zipfile);
+            client.DownloadFileCompleted += Client_DownloadFileCompleted;
+            client.DownloadFileTaskAsync(cfa.AppSettings.Settings["WinAppUpdataAdress"].Value, exeFile);
            
         }
 
-        private void Clinet_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
+        private void Client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -63,7 +63,7 @@ namespace SELLAVIO
         private void button6_Click(object sender, RoutedEventArgs e)
         {
             r.Visibility = Visibility.Hidden;
-            Process.Start(zipfile);
+            Process.Start(exeFile);
             this.Close();
         }
     }
