@@ -37,8 +37,8 @@ namespace SELLAVIO
             HttpWebRequest httpWebRequest = (HttpWebRequest)HttpWebRequest.Create(url);
 
             httpWebRequest.Method = "GET";
-            using (HttpWebResponse respone = (HttpWebResponse)httpWebRequest.GetResponse())
-            using (StreamReader streamReader = new StreamReader(respone.GetResponseStream(), encoding))
+            using (HttpWebResponse response = (HttpWebResponse)httpWebRequest.GetResponse())
+            using (StreamReader streamReader = new StreamReader(response.GetResponseStream(), encoding))
             {
                 return streamReader.ReadToEnd();
             }
@@ -101,10 +101,9 @@ namespace SELLAVIO
         {
             try
             {
-                string strValue = System.Configuration.ConfigurationManager.AppSettings[settingName].ToString();
-                return strValue;
+                return ConfigurationManager.AppSettings[settingName].ToString();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
